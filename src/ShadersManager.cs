@@ -35,6 +35,7 @@ namespace SkyBurner
                 // create the class
                 ObjectHandle h      = Activator.CreateInstance(null, handler);
                 CustomShader shader = (CustomShader)h.Unwrap();
+                shader.ShaderName   = name;
 
                 // load effect
                 shader.Load(m_Game, effectFile);

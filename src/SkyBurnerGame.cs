@@ -75,9 +75,9 @@ namespace SkyBurner
             // Add Screens: Main, LevelChooser, Ingame, Credits, HiScores, Config
             m_screenManager.AddScreen(new SkyBurnerScreenMain(this, m_screenManager, (int)SkyBurnerScreenID.sbs_Main, false));
             m_screenManager.AddScreen(new SkyBurnerScreenLevelChooser(this, m_screenManager, (int)SkyBurnerScreenID.sbs_LevelChooser, false));
-            m_screenManager.AddScreen(new SkyBurnerScreenInGame(this, m_screenManager, (int)SkyBurnerScreenID.sbs_InGame, false));
+            m_screenManager.AddScreen(new SkyBurnerScreenInGame(this, m_screenManager, (int)SkyBurnerScreenID.sbs_Game, false));
             m_screenManager.AddScreen(new SkyBurnerScreenCredits(this, m_screenManager, (int)SkyBurnerScreenID.sbs_Credits, false));
-            m_screenManager.AddScreen(new SkyBurnerScreenHiScores(this, m_screenManager, (int)SkyBurnerScreenID.sbs_HiScores, false));
+            m_screenManager.AddScreen(new SkyBurnerScreenHiScores(this, m_screenManager, (int)SkyBurnerScreenID.sbs_Highscores, false));
             m_screenManager.AddScreen(new SkyBurnerScreenConfig(this, m_screenManager, (int)SkyBurnerScreenID.sbs_Config, false));
 
             // The screens are registered before the main screen is activated.

@@ -5,16 +5,6 @@ using System.Xml;
 
 namespace SkyBurner
 {
-    public enum XMLPropertyBagValueType
-    {
-        vtString,
-        vtInteger,
-        vtFloat,
-        vtVector2,
-        vtVector3,
-        vtVector4
-    };
-
     /// <summary>
     /// Reads the child elements of an XML node as name/value pairs, each parsed up front into every
     /// supported type.

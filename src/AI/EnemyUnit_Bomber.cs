@@ -1,4 +1,3 @@
-using Common;
 using System;
 
 using Microsoft.Xna.Framework;
@@ -80,7 +79,7 @@ namespace SkyBurner.AI
             {
                 var fDistance = m_vPosition.Z - pPlayerStarFighter.Position.Z;
                 // Firing stops once the bomber comes within 200 of the player.
-                if (pPlayerStarFighter.Status == StarFighter.StarFightStatus.Normal && fDistance > 200.0f)
+                if (pPlayerStarFighter.Status == StarFighterStatus.Alive && fDistance > 200.0f)
                 {
                     TimeSpan currentTime;
                     if (((currentTime = gameTime.TotalGameTime).TotalMilliseconds - m_fLastFireSeconds) > m_fFireInterval)

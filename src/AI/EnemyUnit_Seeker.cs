@@ -1,4 +1,3 @@
-using Common;
 using System;
 
 using Microsoft.Xna.Framework;
@@ -131,7 +130,7 @@ namespace SkyBurner.AI
                             m_vPosition.Z = pPlayerStarFighter.Position.Z + m_fMinDistanceFromPlayer;
                         }
 
-                        if (pPlayerStarFighter.Status == StarFighter.StarFightStatus.Normal)
+                        if (pPlayerStarFighter.Status == StarFighterStatus.Alive)
                         {
                             if ((currentTime = gameTime.TotalGameTime).TotalMilliseconds - m_fLastTickFire > m_fFireInterval)
                             {

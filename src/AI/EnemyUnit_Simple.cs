@@ -89,7 +89,7 @@ namespace SkyBurner.AI
                 bool bIsPlayerInFireRange = pPlayerStarFighter.Position.X >= m_vPosition.X - 0.5f && pPlayerStarFighter.Position.X <= m_vPosition.X + 0.5f && 
                     pPlayerStarFighter.Position.Y >= m_vPosition.Y - 0.2f && pPlayerStarFighter.Position.Y <= m_vPosition.Y + 0.5f;
 
-                if (pPlayerStarFighter.Status == StarFighter.eSTATUS.ST_NORMAL)
+                if (pPlayerStarFighter.Status == StarFighterStatus.Alive)
                 {
                     if (bIsPlayerInFireRange)
                     {

@@ -1,4 +1,3 @@
-using Common;
 using System;
 
 using Microsoft.Xna.Framework;
@@ -159,7 +158,7 @@ namespace SkyBurner.AI
                         m_fRotationRadius += 0.01f;
                         m_fVerticalMove += 0.001f;
 
-                        if (pPlayerStarFighter.Status == StarFighter.StarFightStatus.Normal)
+                        if (pPlayerStarFighter.Status == StarFighterStatus.Alive)
                         {
                             TimeSpan currentTime;
 

@@ -94,6 +94,7 @@ namespace SkyBurner.AI
             {
                 m_activeEnemyAIHandler = m_enemyAIHandlersList[0];
                 m_enemyAIHandlersList.RemoveAt(0);
+                m_activeEnemyAIHandler.Start(pPlayerStarFighter.Position);
             }
             else
                 m_bNoMoreEnemy = true;
