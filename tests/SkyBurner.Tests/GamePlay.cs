@@ -104,6 +104,20 @@ namespace SkyBurner.Tests
         {
             return Records.Any(r => r.StartsWith("sprite " + pAsset + " "));
         }
+
+        /// <summary>
+        /// The number after a label on the screen, e.g. Value("ENERGY") of the HUD, or -1.
+        /// </summary>
+        public int Value(string pLabel)
+        {
+            foreach (string text in Texts)
+            {
+                Match m = Regex.Match(text, pLabel + @" +(\d+)");
+                if (m.Success)
+                    return int.Parse(m.Groups[1].Value);
+            }
+            return -1;
+        }
     }
 
     /// <summary>
@@ -174,6 +188,28 @@ namespace SkyBurner.Tests
         public Frame FirstShowing(string pText)
         {
             return Frames.FirstOrDefault(f => f.Shows(pText));
+        }
+
+        /// <summary>
+        /// A field of the game's objects, private or inherited, for what the trace cannot show.
+        /// </summary>
+        public static object Field(object pObject, string pName)
+        {
+            for (Type t = pObject.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo field = t.GetField(pName, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                if (field != null)
+                    return field.GetValue(pObject);
+            }
+            throw new ArgumentException(pName);
+        }
+
+        /// <summary>
+        /// The world of the level being flown.
+        /// </summary>
+        public SkyBurnerWorld World
+        {
+            get { return (SkyBurnerWorld)Field(Game.ScreenManager.GetScreen(SkyBurner.Screens.SkyBurnerScreenID.sbs_Game), "m_tcSkyBurnerWorld"); }
         }
 
         /// <summary>
