@@ -118,8 +118,9 @@ namespace SkyBurner.Tests
 
             Frame gameOver = play.FirstShowing("GAME OVER");
             Assert.NotNull(gameOver);
-            Assert.Equal(0, gameOver.Value("ENERGY"));
-            Assert.Contains(play.Frames.Where(f => f.Number < gameOver.Number), f => f.Cues.Contains("Explosion3"));
+            // The fighter falls once its energy is gone (a bonus may still be picked up on the way).
+            Frame energyGone = play.Frames.First(f => f.Value("ENERGY") == 0);
+            Assert.Contains(play.Frames.Where(f => f.Number > energyGone.Number && f.Number < gameOver.Number), f => f.Cues.Contains("Explosion3"));
             // A score of 0 is no hiscore, so ButtonA goes to the main menu.
             Assert.True(play.Last.Draws(MainScreen));
         }
