@@ -290,7 +290,7 @@ namespace SkyBurner.Tests
             while (!emitter.Dead && nFrame < 200)
                 emitter.Update(RuleHelpers.At(++nFrame), camera);
             Assert.True(emitter.Dead);
-            Assert.Equal(0, particles.Count);
+            Assert.Empty(particles);
             Assert.InRange((nFrame - nStopped) * 16, 1000, 1000 + 2 * 16);    // Life is 1000 ms
         }
     }
