@@ -149,9 +149,34 @@ namespace SkyBurner.Tests
             if (pPrepare != null)
                 pPrepare(Folder);
 
-            // The table is a singleton whose Load appends: each game starts from an empty one.
-            typeof(HiscoreTable).GetField("m_HiscoreTableInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            ResetHiscoreTable();
+            Game = new SkyBurnerGame();
+            string output;
+            using (Game)
+                output = Run(Game, pInput);
 
+            foreach (string line in output.Split('\n').Select(l => l.TrimEnd('\r')))
+            {
+                if (line.StartsWith("frame "))
+                    Frames.Add(new Frame { Number = int.Parse(line.Substring(6)) });
+                else if (line.Length > 0)
+                    Frames.Last().Records.Add(line);
+            }
+        }
+
+        /// <summary>
+        /// The table is a singleton whose Load appends: each game starts from an empty one.
+        /// </summary>
+        public static void ResetHiscoreTable()
+        {
+            typeof(HiscoreTable).GetField("m_HiscoreTableInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        }
+
+        /// <summary>
+        /// Runs the game with the input lines on standard input; gives what it printed.
+        /// </summary>
+        public static string Run(Microsoft.Xna.Framework.Game pGame, IEnumerable<string> pInput)
+        {
             TextReader oldIn = System.Console.In;
             TextWriter oldOut = System.Console.Out;
             var output = new StringWriter();
@@ -159,22 +184,14 @@ namespace SkyBurner.Tests
             System.Console.SetOut(output);
             try
             {
-                using (Game = new SkyBurnerGame())
-                    Game.Run();
+                pGame.Run();
             }
             finally
             {
                 System.Console.SetIn(oldIn);
                 System.Console.SetOut(oldOut);
             }
-
-            foreach (string line in output.ToString().Split('\n').Select(l => l.TrimEnd('\r')))
-            {
-                if (line.StartsWith("frame "))
-                    Frames.Add(new Frame { Number = int.Parse(line.Substring(6)) });
-                else if (line.Length > 0)
-                    Frames.Last().Records.Add(line);
-            }
+            return output.ToString();
         }
 
         public Frame Last

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Xml;
 using Microsoft.Xna.Framework;
 using SkyBurner.AI;
@@ -47,7 +46,7 @@ namespace SkyBurner.Tests
     {
         private static HiscoreTable Reloaded(string pFile)
         {
-            typeof(HiscoreTable).GetField("m_HiscoreTableInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            GamePlay.ResetHiscoreTable();
             HiscoreTable table = HiscoreTable.Instance();
             table.Load(pFile);
             return table;
@@ -236,19 +235,7 @@ namespace SkyBurner.Tests
         private static List<bool> Run(Action<UserInputState, GameTime> pProcess, params string[] pFrames)
         {
             var probe = new Probe { Process = pProcess };
-            TextReader oldIn = System.Console.In;
-            TextWriter oldOut = System.Console.Out;
-            System.Console.SetIn(new StringReader(string.Join("\n", pFrames) + "\n"));
-            System.Console.SetOut(new StringWriter());
-            try
-            {
-                probe.Run();
-            }
-            finally
-            {
-                System.Console.SetIn(oldIn);
-                System.Console.SetOut(oldOut);
-            }
+            GamePlay.Run(probe, pFrames);
             return probe.ButtonA;
         }
 
@@ -278,7 +265,7 @@ namespace SkyBurner.Tests
             var camera = new Camera(null);
             // Explosion: MaxCount 40, 20 per emit, an emit each time more than 16 ms have passed.
             ParticleEmitterBase emitter = world.ParticleSystemManager.CreateEmitter("Explosion");
-            var particles = (ICollection<Particle>)typeof(ParticleEmitterBase).GetField("m_ParticleList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(emitter);
+            var particles = (ICollection<Particle>)GamePlay.Field(emitter, "m_ParticleList");
 
             int nFrame = 0;
             while (emitter.Active && nFrame < 100)
