@@ -213,7 +213,7 @@ namespace SkyBurner.Screens
             {
                 // The index is brought back into range only here, so the level list must not be
                 // empty or the modulo divides by zero.
-                m_nSelectedLevelIndex = Math.Abs(m_nSelectedLevelIndex) % m_levelList.Count;
+                m_nSelectedLevelIndex = (m_nSelectedLevelIndex + m_levelList.Count) % m_levelList.Count;
 
                 m_levelList[m_nSelectedLevelIndex].Update(gameTime, m_cameraMenu);
             }

@@ -42,16 +42,18 @@ namespace SkyBurner.Tests
         [Fact]
         public void LevelChooserShowsThePlanetsAndSkipsMissingLevels()
         {
-            var play = new GamePlay(Keys.Hold("", 1).Concat(Keys.Tap("RightShift")).Concat(Keys.Tap("D", 3))
+            // Left on the first planet shows the last; Right there wraps to the first.
+            var play = new GamePlay(Keys.Hold("", 1).Concat(Keys.Tap("RightShift")).Concat(Keys.Tap("A")).Concat(Keys.Tap("D", 4))
                                     .Concat(Keys.Tap("RightShift")).Concat(Keys.Tap("Back")));
 
             Frame first = play.Frames.Single(f => f.Number == 3);
             Assert.Equal(new[] { "TERRA", "GREEN HILLS AND A CALM SKY" }, first.Texts);
-            Assert.True(play.Frames.Single(f => f.Number == 5).Shows("AQUA"));
-            Frame missing = play.Frames.Single(f => f.Number == 9);
+            Assert.True(play.Frames.Single(f => f.Number == 9).Shows("AQUA"));
+            Frame missing = play.Frames.Single(f => f.Number == 13);
             Assert.Equal(new[] { "NOT AVAILABLE", "NOX", "A DARK WORLD STILL IN THE MAKING" }, missing.Texts);
+            Assert.Equal(missing.Texts, play.Frames.Single(f => f.Number == 5).Texts);
             // ButtonA on a missing level stays in the chooser; Back returns to the main menu.
-            Assert.True(play.Frames.Where(f => f.Number > 9 && f.Number < 13).All(f => f.Shows("NOX")));
+            Assert.True(play.Frames.Where(f => f.Number > 13 && f.Number < 17).All(f => f.Shows("NOX")));
             Assert.True(play.Last.Draws(MainScreen));
         }
 
