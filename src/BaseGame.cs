@@ -139,13 +139,16 @@ namespace SkyBurner
         protected void OnDeviceReset(object sender, EventArgs e)
         {
             // The offscreen target must match the new viewport size or the scene would be
-            // stretched when resolved.
+            // stretched when resolved. The old target is released, and the new one is drawn into
+            // on the next frame even while paused.
+            m_offscreenRenderTarget.Dispose();
             m_offscreenRenderTarget = new RenderTarget2D(GraphicsDevice, GraphicsDevice.Viewport.Width, GraphicsDevice.Viewport.Height, 1, SurfaceFormat.Color);
             
             foreach (BaseObject pBaseObject in m_gameObjects)
             {
                 pBaseObject.OnDeviceReset();
             }
+            m_bOffscreenResolved = false;
         }
 
         protected override void OnActivated(object sender, EventArgs args)
@@ -245,8 +248,8 @@ namespace SkyBurner
         protected override void Draw(GameTime gameTime)
         {
             // While paused the scene is not redrawn, and the last resolved offscreen image is
-            // shown again.
-            if (m_bPause == false)
+            // shown again; only a target that has not been resolved yet is drawn into.
+            if (m_bPause == false || m_bOffscreenResolved == false)
             {
                 GraphicsDevice.SetRenderTarget(0, OffscreenRenderTarget);
                 GraphicsDevice.Clear(Color.Black);
@@ -255,6 +258,7 @@ namespace SkyBurner
 
                 GraphicsDevice.ResolveRenderTarget(0);
                 GraphicsDevice.SetRenderTarget(0, null);
+                m_bOffscreenResolved = true;
             }
 
             // Post effects always read the offscreen texture, so the scene must have been rendered
@@ -289,6 +293,7 @@ namespace SkyBurner
         protected float m_fCurrentTick;
         protected SpriteBatch m_spriteBatch;
         protected bool m_bPause;
+        protected bool m_bOffscreenResolved;
 
         protected Collection<BaseObject> m_gameObjects = new Collection<BaseObject>();
     }

@@ -86,11 +86,11 @@ namespace SkyBurner
                     if (g.MaterialIndex >= 0)
                     {
                         MOODMaterial m = m_Materials[g.MaterialIndex];
+                        // Texturing follows each material, so a later untextured group does not
+                        // sample the last texture.
+                        m_moodBasicEffect.TextureEnabled = (m.Texture != null);
                         if (m.Texture != null)
                         {
-                            // TextureEnabled is never reset to false, so a later untextured group
-                            // still samples the last texture.
-                            m_moodBasicEffect.TextureEnabled = true;
                             m_moodBasicEffect.Texture = m.Texture;
                         }
 
@@ -132,65 +132,70 @@ namespace SkyBurner
 
         protected void Load(string pMOODModelFile)
         {
-            // The file opens in Open mode and throws if it is missing; an exception before Close
-            // leaves it open.
+            // The file opens in Open mode and throws if it is missing; it is closed whether or not
+            // the load succeeds.
             FileStream moodFile = new FileStream(pMOODModelFile, FileMode.Open);
-            BinaryReader binaryReader = new BinaryReader(moodFile);
-
-            // Read header
-            m_Signature = new string(binaryReader.ReadChars(4));
-            // The header after the four signature characters holds three 32-bit integers: version,
-            // material count and group count.
-            m_Version = binaryReader.ReadInt32();
-            m_MaterialCount = binaryReader.ReadInt32();
-            m_GroupCount = binaryReader.ReadInt32();
-
-            // Check model file signature & version
-            if (m_Signature.CompareTo(moodSignature) != 0 || m_Version != moodVersion)
+            try
             {
-                // Only signature "m00d" with version 1 is accepted; anything else stops the load.
-                throw new Exception("tcMOODModel.Load: Invalid signature or version for MOOD model");
-            }
+                BinaryReader binaryReader = new BinaryReader(moodFile);
 
-            // Read materials
-            for (int i = 0; i < m_MaterialCount; i++)
-            {
-                // Materials come first in the file, and each one reads its own record from the
-                // shared reader.
-                MOODMaterial mat = new MOODMaterial(m_Game, binaryReader, m_graphicsPath);
-                m_Materials.Add(mat);
-            }
+                // Read header
+                m_Signature = new string(binaryReader.ReadChars(4));
+                // The header after the four signature characters holds three 32-bit integers: version,
+                // material count and group count.
+                m_Version = binaryReader.ReadInt32();
+                m_MaterialCount = binaryReader.ReadInt32();
+                m_GroupCount = binaryReader.ReadInt32();
 
-            // Read mesh groups
-            for (int i = 0; i < m_GroupCount; i++)
-            {
-                MOODGroup grp = new MOODGroup(m_Game, binaryReader);
-
-                if (grp.TriangleCount > 0)
+                // Check model file signature & version
+                if (m_Signature.CompareTo(moodSignature) != 0 || m_Version != moodVersion)
                 {
-                    // Steps through vertices in threes, which assumes the group vertex count is a
-                    // multiple of three.
-                    for (int j = 0; j < grp.Vertices.Length; j += 3)
-                    {
-                        MOODTriangle tri = new MOODTriangle(grp.Vertices[j].Position, grp.Vertices[j + 1].Position, grp.Vertices[j + 2].Position,
-                                                            grp.Vertices[j].Normal, grp.Vertices[j + 1].Normal, grp.Vertices[j + 2].Normal);
-                        m_Triangles.Add(tri);
-                        // Vertices are stored three per triangle with no sharing, so the list
-                        // holds three times the triangle count.
-                        m_Vertices.Add(grp.Vertices[j].Position);
-                        m_Vertices.Add(grp.Vertices[j+1].Position);
-                        m_Vertices.Add(grp.Vertices[j+2].Position);
-                    }
+                    // Only signature "m00d" with version 1 is accepted; anything else stops the load.
+                    throw new Exception("tcMOODModel.Load: Invalid signature or version for MOOD model");
                 }
-                // Groups with no triangles are still kept so their position in the list stays the
-                // same; Draw skips them.
-                m_MeshGroups.Add(grp);
+
+                // Read materials
+                for (int i = 0; i < m_MaterialCount; i++)
+                {
+                    // Materials come first in the file, and each one reads its own record from the
+                    // shared reader.
+                    MOODMaterial mat = new MOODMaterial(m_Game, binaryReader, m_graphicsPath);
+                    m_Materials.Add(mat);
+                }
+
+                // Read mesh groups
+                for (int i = 0; i < m_GroupCount; i++)
+                {
+                    MOODGroup grp = new MOODGroup(m_Game, binaryReader);
+
+                    if (grp.TriangleCount > 0)
+                    {
+                        // Steps through vertices in threes, which assumes the group vertex count is a
+                        // multiple of three.
+                        for (int j = 0; j < grp.Vertices.Length; j += 3)
+                        {
+                            MOODTriangle tri = new MOODTriangle(grp.Vertices[j].Position, grp.Vertices[j + 1].Position, grp.Vertices[j + 2].Position,
+                                                                grp.Vertices[j].Normal, grp.Vertices[j + 1].Normal, grp.Vertices[j + 2].Normal);
+                            m_Triangles.Add(tri);
+                            // Vertices are stored three per triangle with no sharing, so the list
+                            // holds three times the triangle count.
+                            m_Vertices.Add(grp.Vertices[j].Position);
+                            m_Vertices.Add(grp.Vertices[j+1].Position);
+                            m_Vertices.Add(grp.Vertices[j+2].Position);
+                        }
+                    }
+                    // Groups with no triangles are still kept so their position in the list stays the
+                    // same; Draw skips them.
+                    m_MeshGroups.Add(grp);
+                }
+
+                // Calculate model bounding box
+                InitBoundingBox();
             }
-
-            // Calculate model bounding box
-            InitBoundingBox();
-
-            moodFile.Close();
+            finally
+            {
+                moodFile.Close();
+            }
         }
 
     }

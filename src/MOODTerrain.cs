@@ -23,8 +23,8 @@ namespace SkyBurner
     float m_fTerrainPatchHeight;
 
     /// <summary>
-    /// Scale applied on top of every patch's translation when drawing, from the terrain scale
-    /// settings.
+    /// Scale applied to every patch's vertices before its translation when drawing, from the
+    /// terrain scale settings; the translations are scaled when they are set.
     /// </summary>
     Matrix m_mxScale;
 
@@ -203,21 +203,23 @@ namespace SkyBurner
             ((MOODTerrainPatch)m_terrainPatches[x,z]).AddTriangle(triangle);
 
       // Meshes can only be built after all triangles have been distributed. The World translation
-      // uses the same corner that CreateMesh subtracted, plus the vertical offset.
+      // uses the same corner that CreateMesh subtracted, scaled like the vertices, plus the
+      // vertical offset.
       for (int z = 0; z < m_nTerrainPatchCount; z++)
         for (int x = 0; x < m_nTerrainPatchCount; x++)
         {
           ((MOODTerrainPatch)m_terrainPatches[x, z]).CreateMesh();
-          ((MOODTerrainPatch)m_terrainPatches[x, z]).World = Matrix.CreateTranslation(mood.BoundingBox.Min.X + m_fTerrainPatchWidth * x, m_fTranslateY, mood.BoundingBox.Min.Z + m_fTerrainPatchHeight * z);
+          ((MOODTerrainPatch)m_terrainPatches[x, z]).World = Matrix.CreateTranslation((mood.BoundingBox.Min.X + m_fTerrainPatchWidth * x) * m_fTerrainScaleX, m_fTranslateY, (mood.BoundingBox.Min.Z + m_fTerrainPatchHeight * z) * m_fTerrainScaleZ);
         }
 
-      // Not applied to the patch sizes stored below, which stay in unscaled model units.
+      // The sizes stored below are scaled too, so patches are recycled in the units they are
+      // drawn in.
       m_mxScale = Matrix.CreateScale(m_fTerrainScaleX, m_fTerrainScaleY, m_fTerrainScaleZ);
 
-      m_fHalfTerrainSizeX = m_fTerrainWidth * 0.5f;
-      m_fHalfTerrainSizeZ = m_fTerrainHeight * 0.5f;
-      m_fTerrainPatchSizeX = m_fTerrainPatchWidth;
-      m_fTerrainPatchSizeZ = m_fTerrainPatchHeight;
+      m_fHalfTerrainSizeX = m_fTerrainWidth * m_fTerrainScaleX * 0.5f;
+      m_fHalfTerrainSizeZ = m_fTerrainHeight * m_fTerrainScaleZ * 0.5f;
+      m_fTerrainPatchSizeX = m_fTerrainPatchWidth * m_fTerrainScaleX;
+      m_fTerrainPatchSizeZ = m_fTerrainPatchHeight * m_fTerrainScaleZ;
     }
     #endregion
     #region Public Virtual functions

@@ -175,7 +175,7 @@ namespace SkyBurner
                         for (int i = 0; i < m_currConfig.ParticlePerFrame; i++)
                         {
                             // A MaxParticleCount of 0 spawns nothing, and the check below then
-                            // turns the emitter off at the first emit tick.
+                            // turns an emitter without Loop off at the first emit tick.
                             if (m_currConfig.MaxParticleCount > 0)
                             {
                                 if (m_ParticleList.Count < m_currConfig.MaxParticleCount)
@@ -186,9 +186,9 @@ namespace SkyBurner
                             }
                         }
 
-                        // The total ever spawned is compared, not the live count, so the emitter
-                        // stops once MaxParticleCount particles have been spawned in all.
-                        if (m_nParticleSpawned >= m_currConfig.MaxParticleCount)
+                        // The total ever spawned is compared, not the live count, so an emitter
+                        // without Loop stops once MaxParticleCount particles have been spawned.
+                        if (m_nParticleSpawned >= m_currConfig.MaxParticleCount && m_currConfig.Loop == false)
                         {
                             m_bActive = false;
                         }

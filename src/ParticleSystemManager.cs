@@ -111,7 +111,7 @@ namespace SkyBurner
 
     public void CreateParticleEmitter(string pParticleClass, string pTexture, string pShader, Vector3 pPosition, float pParticleLife, float pSize, float pSpeed, float pEmitInterval, int pParticleMaxCount, float pLife)
     {
-      ObjectHandle handle = Activator.CreateInstance("SkyBurner", pParticleClass, new object[] { m_Game });
+      ObjectHandle handle = Activator.CreateInstance("SkyBurner", pParticleClass);
       ParticleEmitterBase pParticleEmitter = (ParticleEmitterBase)handle.Unwrap();
     }
     #endregion

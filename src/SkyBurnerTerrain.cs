@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 using Microsoft.Xna.Framework;
@@ -196,8 +197,8 @@ namespace SkyBurner
             string[] strTokens = strTextureRepeat.Split(' ');
 
 	        // TextureRepeat must hold two space-separated numbers for the X and Z repeat counts.
-	        float fTextureRepeatX = Convert.ToSingle(strTokens[0]);
-            float fTextureRepeatZ = Convert.ToSingle(strTokens[1]);
+	        float fTextureRepeatX = Convert.ToSingle(strTokens[0], CultureInfo.InvariantCulture);
+            float fTextureRepeatZ = Convert.ToSingle(strTokens[1], CultureInfo.InvariantCulture);
 
             // The file is read as one byte per cell, row after row along Z, and must hold at least
             // size times size bytes or ReadByte throws.
@@ -244,8 +245,8 @@ namespace SkyBurner
 
                     ((HeightmapTerrainPatch)m_terrainPatches[ci, cj]).Initialize(m_Game.GraphicsDevice, heightmap,
                                                                          m_nTerrainSize, nTerrainPatchSide,
-                                                                         Math.Max(ci * nTerrainPatchSide - 1, 0),
-                                                                         Math.Max(cj * nTerrainPatchSide - 1, 0), 
+                                                                         ci * nTerrainPatchSide,
+                                                                         cj * nTerrainPatchSide, 
                                                                          m_fTerrainScaleX, m_fTerrainScaleY, m_fTerrainScaleZ, 
                                                                          fTextureStepX, fTextureStepZ);
                 }
@@ -342,7 +343,7 @@ namespace SkyBurner
                     Vector3 v2 = new Vector3(x * fTerrainScaleX, pHeightmap[x, z + 1], (z + 1) * fTerrainScaleZ);
                     Vector3 v3 = new Vector3((x + 1) * fTerrainScaleX, pHeightmap[x + 1, z], z * fTerrainScaleZ);
 
-                    vTriNormal = Vector3.Cross(v2, v3);
+                    vTriNormal = Vector3.Cross(v2 - v1, v3 - v1);
                     vTriNormal.Normalize();
                 }
                 else
@@ -357,7 +358,8 @@ namespace SkyBurner
 
             /// <summary>
             /// Builds a non-indexed triangle list for one patch, two triangles per cell, reading
-            /// heights from the shared map starting at the given base offsets.
+            /// heights from the shared map starting at the given base offsets. Past its last row or
+            /// column the map wraps to its first, where the recycled rows meet.
             /// </summary>
             public void Initialize(GraphicsDevice pGraphicsDevice,
                                    float[,] pHeightmap, int nTerrainSize, int nPatchSize, int nBaseX, int nBaseZ, float fTerrainScaleX, float fTerrainScaleY, float fTerrainScaleZ, float fTextureStepX, float fTextureStepZ)
@@ -394,14 +396,14 @@ namespace SkyBurner
 
 
                         vTriangleTex[1].Position.X = x * fTerrainScaleX;
-                        vTriangleTex[1].Position.Y = pHeightmap[x + nBaseX, z + nBaseZ + 1];
+                        vTriangleTex[1].Position.Y = pHeightmap[x + nBaseX, (z + nBaseZ + 1) % nTerrainSize];
                         vTriangleTex[1].Position.Z = (z + 1) * fTerrainScaleZ;
 
                         vTriangleTex[1].TextureCoordinate.X = x * fTextureStepX;
                         vTriangleTex[1].TextureCoordinate.Y = (z + 1) * fTextureStepZ;
 
                         vTriangleTex[2].Position.X = (x + 1) * fTerrainScaleX;
-                        vTriangleTex[2].Position.Y = pHeightmap[x + nBaseX + 1, z + nBaseZ + 1];
+                        vTriangleTex[2].Position.Y = pHeightmap[(x + nBaseX + 1) % nTerrainSize, (z + nBaseZ + 1) % nTerrainSize];
                         vTriangleTex[2].Position.Z = (z + 1) * fTerrainScaleZ;
 
                         vTriangleTex[2].TextureCoordinate.X = (x + 1) * fTextureStepX;
@@ -428,7 +430,7 @@ namespace SkyBurner
                         vTriangleTex[0].TextureCoordinate.Y = z * fTextureStepZ;
 
                         vTriangleTex[1].Position.X = (x + 1) * fTerrainScaleX;
-                        vTriangleTex[1].Position.Y = pHeightmap[x + nBaseX + 1, z + nBaseZ + 1];
+                        vTriangleTex[1].Position.Y = pHeightmap[(x + nBaseX + 1) % nTerrainSize, (z + nBaseZ + 1) % nTerrainSize];
                         vTriangleTex[1].Position.Z = (z + 1) * fTerrainScaleZ;
 
                         vTriangleTex[1].TextureCoordinate.X = (x + 1) * fTextureStepX;
@@ -436,7 +438,7 @@ namespace SkyBurner
 
 
                         vTriangleTex[2].Position.X = (x + 1) * fTerrainScaleX;
-                        vTriangleTex[2].Position.Y = pHeightmap[x + nBaseX + 1, z + nBaseZ];
+                        vTriangleTex[2].Position.Y = pHeightmap[(x + nBaseX + 1) % nTerrainSize, z + nBaseZ];
                         vTriangleTex[2].Position.Z = z * fTerrainScaleZ;
 
                         vTriangleTex[2].TextureCoordinate.X = (x + 1) * fTextureStepX;

@@ -7,6 +7,7 @@ using SkyBurner.Screens;
 using System;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Xml;
 using System.Reflection;
@@ -107,9 +108,9 @@ namespace SkyBurner
                 AddLight("SunLight",
                     new BaseWorldLight(       // position
                     new Vector3(
-                        Convert.ToSingle(recordVal[0]),
-                        Convert.ToSingle(recordVal[1]),
-                        Convert.ToSingle(recordVal[2])),
+                        Convert.ToSingle(recordVal[0], CultureInfo.InvariantCulture),
+                        Convert.ToSingle(recordVal[1], CultureInfo.InvariantCulture),
+                        Convert.ToSingle(recordVal[2], CultureInfo.InvariantCulture)),
                     Vector3.Zero
                 ));
 
@@ -122,7 +123,7 @@ namespace SkyBurner
                                             skyNode.SelectSingleNode("Model").InnerText,
                                             skyNode.SelectSingleNode("Texture").InnerText,
                                             skyNode.SelectSingleNode("Shader").InnerText,
-                                            Convert.ToSingle(skyNode.SelectSingleNode("Scale").InnerText)
+                                            Convert.ToSingle(skyNode.SelectSingleNode("Scale").InnerText, CultureInfo.InvariantCulture)
                                             );
 
                 // ********** infinite terrain
@@ -140,12 +141,12 @@ namespace SkyBurner
                 // Initialize takes three scale values, then Size, PatchCount and Translate; it
                 // runs before Load(custom) and before the lights are set.
                 m_tcInfiniteTerrain.Initialize(m_Game,
-                                            Convert.ToSingle(recordVal[0]),
-                                            Convert.ToSingle(recordVal[1]),
-                                            Convert.ToSingle(recordVal[2]),
+                                            Convert.ToSingle(recordVal[0], CultureInfo.InvariantCulture),
+                                            Convert.ToSingle(recordVal[1], CultureInfo.InvariantCulture),
+                                            Convert.ToSingle(recordVal[2], CultureInfo.InvariantCulture),
                                             Convert.ToInt32(tnode.SelectSingleNode("Size").InnerText),
                                             Convert.ToInt32(tnode.SelectSingleNode("PatchCount").InnerText),
-                                            Convert.ToSingle(tnode.SelectSingleNode("Translate").InnerText)
+                                            Convert.ToSingle(tnode.SelectSingleNode("Translate").InnerText, CultureInfo.InvariantCulture)
                                             );
                 XmlNode custom          = tnode.SelectSingleNode("Custom");
 
@@ -155,28 +156,28 @@ namespace SkyBurner
                 String lightDir         = tnode.SelectSingleNode("LightDirection").InnerText;
                 recordVal               = lightDir.Split(" ".ToCharArray());
                 m_tcInfiniteTerrain.LightDirection = new Vector3(
-                                            Convert.ToSingle(recordVal[0]),
-                                            Convert.ToSingle(recordVal[1]),
-                                            Convert.ToSingle(recordVal[2])
+                                            Convert.ToSingle(recordVal[0], CultureInfo.InvariantCulture),
+                                            Convert.ToSingle(recordVal[1], CultureInfo.InvariantCulture),
+                                            Convert.ToSingle(recordVal[2], CultureInfo.InvariantCulture)
                                             );
 
                 String lightAmbient     = tnode.SelectSingleNode("LightAmbient").InnerText;
                 recordVal               = lightAmbient.Split(" ".ToCharArray());
                 // Ambient and diffuse need four parts each (a Vector4); direction needs three.
                 m_tcInfiniteTerrain.LightAmbient = new Vector4(
-                                            Convert.ToSingle(recordVal[0]),
-                                            Convert.ToSingle(recordVal[1]),
-                                            Convert.ToSingle(recordVal[2]),
-                                            Convert.ToSingle(recordVal[3])
+                                            Convert.ToSingle(recordVal[0], CultureInfo.InvariantCulture),
+                                            Convert.ToSingle(recordVal[1], CultureInfo.InvariantCulture),
+                                            Convert.ToSingle(recordVal[2], CultureInfo.InvariantCulture),
+                                            Convert.ToSingle(recordVal[3], CultureInfo.InvariantCulture)
                                             );
 
                 String lightDiffuse     = tnode.SelectSingleNode("LightDiffuse").InnerText;
                 recordVal               = lightDiffuse.Split(" ".ToCharArray());
                 m_tcInfiniteTerrain.LightDiffuse = new Vector4(
-                                            Convert.ToSingle(recordVal[0]),
-                                            Convert.ToSingle(recordVal[1]),
-                                            Convert.ToSingle(recordVal[2]),
-                                            Convert.ToSingle(recordVal[3])
+                                            Convert.ToSingle(recordVal[0], CultureInfo.InvariantCulture),
+                                            Convert.ToSingle(recordVal[1], CultureInfo.InvariantCulture),
+                                            Convert.ToSingle(recordVal[2], CultureInfo.InvariantCulture),
+                                            Convert.ToSingle(recordVal[3], CultureInfo.InvariantCulture)
                                             );
 
 
@@ -191,7 +192,7 @@ namespace SkyBurner
                     // Any nonzero AIActive value turns the AI on; only "0" turns it off.
                     m_enemyAIManager.Active = (Convert.ToInt32(aiNode.Attributes["AIActive"].Value) == 0) ? false : true;
 
-                    foreach(XmlNode an in aiNode.ChildNodes)
+                    foreach(XmlNode an in aiNode.SelectNodes("*"))
                     {
                         String  aiClass     = an.Attributes["ControllerClass"].Value;
                         String  euClass     = an.Attributes["UnitControllerClass"].Value;

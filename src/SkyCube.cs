@@ -87,7 +87,7 @@ namespace SkyBurner
             // Restore the render states changed above, otherwise the objects and
             // effects rendered afterwards are drawn incorrectly.
             m_Game.GraphicsDevice.RenderState.DepthBufferEnable = true;
-            // CullMode is not restored, so the objects drawn afterwards keep culling turned off.
+            m_Game.GraphicsDevice.RenderState.CullMode = CullMode.CullCounterClockwiseFace;
             m_Game.GraphicsDevice.RenderState.DepthBufferWriteEnable = true;
             m_Game.GraphicsDevice.RenderState.AlphaBlendEnable = true;
 

@@ -124,9 +124,11 @@ namespace SkyBurner
             try
             {
                 // GetCue returns a new cue object, so this check does not see the cue that PlayCue
-                // started earlier; any exception is only printed to the game console.
-                if (m_soundBank.GetCue(pSoundName).IsPlaying == true)
-                    return;
+                // started earlier; the cue is disposed after the check, and any exception is only
+                // printed to the game console.
+                using (Cue cue = m_soundBank.GetCue(pSoundName))
+                    if (cue.IsPlaying == true)
+                        return;
 
                 m_soundBank.PlayCue(pSoundName);
             }
@@ -143,8 +145,10 @@ namespace SkyBurner
         public void StopBackgroundMusic()
         {
             // Throws if Initialize has not run, because the category is only set there; unlike the
-            // Play methods it ignores Enabled.
+            // Play methods it ignores Enabled. The cue is dropped so that Update does not start
+            // the music again.
             m_musicCategory.Stop(AudioStopOptions.AsAuthored);
+            m_cueBackgroundMusic = null;
         }
     }
 }

@@ -91,12 +91,15 @@ namespace SkyBurner
             if (gamePadState.IsConnected)
             {
                 // Rumble fades by 0.05 each frame it is applied, so an intensity of 1 lasts about
-                // 20 frames. It only decays while a gamepad is connected.
+                // 20 frames; after that the motors are set to zero. It only decays while a gamepad
+                // is connected.
                 if (m_fVibration > 0)
                 {
                     GamePad.SetVibration(PlayerIndex.One, m_fVibration, m_fVibration);
                     m_fVibration -= 0.05f;
                 }
+                else
+                    GamePad.SetVibration(PlayerIndex.One, 0, 0);
                 // The gamepad path never sets Left, Right, Up or Down in the action bag; movement
                 // comes only through DeltaX and DeltaY.
                 m_fDeltaX = gamePadState.ThumbSticks.Left.X;
@@ -120,10 +123,9 @@ namespace SkyBurner
                 // last value stays in place until Reset.
                 if (keyboardState.IsKeyDown(m_keyMapping.Get(UserAction.Up)))
                 {
-                    // The check happens before the add, so one step can overshoot past 1. The
-                    // value is only snapped to 1 on a later frame.
+                    // Each step is clamped, so the value never overshoots past 1.
                     if (m_fDeltaY < 1)
-                        m_fDeltaY += m_fKeyboardSensibility * gameTime.ElapsedGameTime.Milliseconds;
+                        m_fDeltaY = MathHelper.Clamp(m_fDeltaY + m_fKeyboardSensibility * gameTime.ElapsedGameTime.Milliseconds, -1, 1);
                     else
                         m_fDeltaY = 1;
                 }
@@ -131,7 +133,7 @@ namespace SkyBurner
                 if (keyboardState.IsKeyDown(m_keyMapping.Get(UserAction.Down)))
                 {
                     if (m_fDeltaY > -1)
-                        m_fDeltaY -= m_fKeyboardSensibility * gameTime.ElapsedGameTime.Milliseconds;
+                        m_fDeltaY = MathHelper.Clamp(m_fDeltaY - m_fKeyboardSensibility * gameTime.ElapsedGameTime.Milliseconds, -1, 1);
                     else
                         m_fDeltaY = -1;
                 }
@@ -139,7 +141,7 @@ namespace SkyBurner
                 if (keyboardState.IsKeyDown(m_keyMapping.Get(UserAction.Right)))
                 {
                     if (m_fDeltaX < 1)
-                        m_fDeltaX += m_fKeyboardSensibility * gameTime.ElapsedGameTime.Milliseconds;
+                        m_fDeltaX = MathHelper.Clamp(m_fDeltaX + m_fKeyboardSensibility * gameTime.ElapsedGameTime.Milliseconds, -1, 1);
                     else
                         m_fDeltaX = 1;
 
@@ -148,7 +150,7 @@ namespace SkyBurner
                 if (keyboardState.IsKeyDown(m_keyMapping.Get(UserAction.Left)))
                 {
                     if (m_fDeltaX > -1)
-                        m_fDeltaX -= m_fKeyboardSensibility * gameTime.ElapsedGameTime.Milliseconds;
+                        m_fDeltaX = MathHelper.Clamp(m_fDeltaX - m_fKeyboardSensibility * gameTime.ElapsedGameTime.Milliseconds, -1, 1);
                     else
                         m_fDeltaX = -1;
                 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Microsoft.Xna.Framework;
 using System.Xml;
 
@@ -67,7 +68,7 @@ namespace SkyBurner
                 // float
                 try
                 {
-                    m_fFloat = Convert.ToSingle(m_sString);
+                    m_fFloat = Convert.ToSingle(m_sString, CultureInfo.InvariantCulture);
                 }
                 catch
                 {
@@ -81,27 +82,27 @@ namespace SkyBurner
                 // the others stay zero.
                 if (recordVal.Length == 2)
                 {
-                    m_vVector2.X = Convert.ToSingle(recordVal[0]);
-                    m_vVector2.Y = Convert.ToSingle(recordVal[1]);
+                    m_vVector2.X = Convert.ToSingle(recordVal[0], CultureInfo.InvariantCulture);
+                    m_vVector2.Y = Convert.ToSingle(recordVal[1], CultureInfo.InvariantCulture);
                 }
 
                 // vector 3
                 recordVal = m_sString.Split(" ".ToCharArray());
                 if (recordVal.Length == 3)
                 {
-                    m_vVector3.X = Convert.ToSingle(recordVal[0]);
-                    m_vVector3.Y = Convert.ToSingle(recordVal[1]);
-                    m_vVector3.Z = Convert.ToSingle(recordVal[2]);
+                    m_vVector3.X = Convert.ToSingle(recordVal[0], CultureInfo.InvariantCulture);
+                    m_vVector3.Y = Convert.ToSingle(recordVal[1], CultureInfo.InvariantCulture);
+                    m_vVector3.Z = Convert.ToSingle(recordVal[2], CultureInfo.InvariantCulture);
                 }
 
                 // vector 4
                 recordVal = m_sString.Split(" ".ToCharArray());
                 if (recordVal.Length == 4)
                 {
-                    m_vVector4.X = Convert.ToSingle(recordVal[0]);
-                    m_vVector4.Y = Convert.ToSingle(recordVal[1]);
-                    m_vVector4.Z = Convert.ToSingle(recordVal[2]);
-                    m_vVector4.W = Convert.ToSingle(recordVal[3]);
+                    m_vVector4.X = Convert.ToSingle(recordVal[0], CultureInfo.InvariantCulture);
+                    m_vVector4.Y = Convert.ToSingle(recordVal[1], CultureInfo.InvariantCulture);
+                    m_vVector4.Z = Convert.ToSingle(recordVal[2], CultureInfo.InvariantCulture);
+                    m_vVector4.W = Convert.ToSingle(recordVal[3], CultureInfo.InvariantCulture);
                 }
             }
         };

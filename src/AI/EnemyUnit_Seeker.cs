@@ -96,9 +96,8 @@ namespace SkyBurner.AI
                 case EnemyUnitStatus.Stand:
                     {
                         m_fInitialDistance = m_vPosition.Z - pPlayerStarFighter.Position.Z;
-                        // Scaled by total game time rather than frame time, so each frame's step
-                        // grows the longer the game has run.
-                        m_vPosition.Z -= m_fUnitSpeed * (float)gameTime.TotalGameTime.TotalMilliseconds;
+                        // Scaled by the frame time, so the unit closes in at a steady speed.
+                        m_vPosition.Z -= m_fUnitSpeed * (float)gameTime.ElapsedGameTime.TotalMilliseconds;
 
                         if (m_vPosition.Z - pPlayerStarFighter.Position.Z <= m_fMinDistanceFromPlayer)
                         {
@@ -114,8 +113,8 @@ namespace SkyBurner.AI
                         float distance = m_vPosition.Z - pPlayerStarFighter.Position.Z;
                         // Lerp weight falls as time passes since the last sample; e.g. MinDistance
                         // 100, 50 ms after a sample gives (100 - 50)/100 * 0.1 = 0.05. Later in
-                        // the interval it can become negative.
-                        m_fLerp = ((m_fLastTickMove + m_fMinDistanceFromPlayer - (float)gameTime.TotalGameTime.TotalMilliseconds) / m_fMinDistanceFromPlayer) * 0.1f;
+                        // the interval it stays at 0, so the unit never moves away from the sample.
+                        m_fLerp = Math.Max(0.0f, ((m_fLastTickMove + m_fMinDistanceFromPlayer - (float)gameTime.TotalGameTime.TotalMilliseconds) / m_fMinDistanceFromPlayer) * 0.1f);
 
                         Vector3 newPos = Vector3.Lerp(m_vPosition, m_vLastPlayerPosition, m_fLerp);
                         m_vPosition.X = newPos.X;

@@ -31,6 +31,7 @@ namespace SkyBurner.AI
         Vector3 m_vFirePositionOffset;
         Vector3 m_vLaserColor = new Vector3(1.0f, 1.0f, 0.0f);
         Texture2D m_bulletTexture;
+        static Random s_rng = new Random();
         #endregion
 
         public EnemyUnit_Simple() 
@@ -57,9 +58,9 @@ namespace SkyBurner.AI
 
             m_bulletTexture = m_Game.ContentManager.Load<Texture2D>("Data\\Textures\\bullet_sprite_02");
 
-            // A new Random is created per unit. Units initialized in quick succession may get the
-            // same seed and the same offsets.
-            Random rnd = new Random();
+            // One Random is shared by all units, so units initialized in quick succession still get
+            // different offsets.
+            Random rnd = s_rng;
             // Even indices spawn up to 40 units to the right and slightly below the player. Odd
             // indices spawn to the left and slightly above.
             if (m_nUnitIndex % 2 == 0)

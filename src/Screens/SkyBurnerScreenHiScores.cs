@@ -54,8 +54,9 @@ namespace SkyBurner.Screens
         public override void Activate()
         {
             base.Activate();
-            // The name buffer is not cleared here, so letters from an earlier entry stay visible
-            // until they are overwritten.
+            // The name buffer is cleared to blanks, so letters from an earlier entry, or empty
+            // characters, are never saved for letters the player did not set.
+            m_hiscoreNameBuilder = new char[] { ' ', ' ', ' ' };
             m_currentChar = 'a';
             m_nCurrentCharPos = 0;
         }

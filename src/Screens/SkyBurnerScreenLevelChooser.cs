@@ -192,6 +192,14 @@ namespace SkyBurner.Screens
                 
                     }
 
+            // With no level read there is nothing to choose; Back still returns.
+            if (m_levelList.Count == 0)
+                return;
+
+            // The index is brought back into range before any use, including ButtonA in the same
+            // frame.
+            m_nSelectedLevelIndex = (m_nSelectedLevelIndex + m_levelList.Count) % m_levelList.Count;
+
             // A level is only started when its file exists; otherwise the press does nothing and
             // the planet keeps showing as not available.
             if (m_Game.UserInputState.IsUserAction(UserAction.ButtonA))
@@ -211,10 +219,6 @@ namespace SkyBurner.Screens
             }
             else
             {
-                // The index is brought back into range only here, so the level list must not be
-                // empty or the modulo divides by zero.
-                m_nSelectedLevelIndex = (m_nSelectedLevelIndex + m_levelList.Count) % m_levelList.Count;
-
                 m_levelList[m_nSelectedLevelIndex].Update(gameTime, m_cameraMenu);
             }
         }
@@ -222,6 +226,9 @@ namespace SkyBurner.Screens
         public override void Draw(GameTime gameTime, Camera pActiveCamera)
         {
             m_Game.GraphicsDevice.Clear(Color.Black);
+
+            if (m_levelList.Count == 0)
+                return;
 
             // Only the selected planet is drawn, using the menu camera rather than the active one.
             m_levelList[m_nSelectedLevelIndex].Draw(gameTime, m_cameraMenu);

@@ -95,7 +95,7 @@ namespace Microsoft.Xna.Framework.Audio
     /// <summary>
     /// A named sound; once played it stays playing until its category is stopped.
     /// </summary>
-    public class Cue
+    public class Cue : System.IDisposable
     {
         private AudioEngine m_audioEngine;
         private string m_name;
@@ -119,6 +119,10 @@ namespace Microsoft.Xna.Framework.Audio
         internal void Stopped()
         {
             m_bPlaying = false;
+        }
+
+        public void Dispose()
+        {
         }
     }
 }

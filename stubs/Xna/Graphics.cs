@@ -8,7 +8,7 @@ using System.Globalization;
 namespace Microsoft.Xna.Framework.Graphics
 {
     public enum PrimitiveType { PointList, TriangleList }
-    public enum CullMode { None, CullClockwiseFace }
+    public enum CullMode { None, CullClockwiseFace, CullCounterClockwiseFace }
     public enum ResourceUsage { None }
     public enum ResourceManagementMode { Manual, Automatic }
     public enum SurfaceFormat { Color }
@@ -237,6 +237,10 @@ namespace Microsoft.Xna.Framework.Graphics
         public Texture2D GetTexture()
         {
             return m_texture;
+        }
+
+        public void Dispose()
+        {
         }
     }
 
