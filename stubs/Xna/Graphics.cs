@@ -129,10 +129,12 @@ namespace Microsoft.Xna.Framework.Graphics
     }
 
     /// <summary>
-    /// Vertex buffer; the data given to it is not kept.
+    /// Vertex buffer; it keeps the last data given to it, which nothing draws.
     /// </summary>
     public class VertexBuffer
     {
+        private System.Array m_data;
+
         public VertexBuffer(GraphicsDevice graphicsDevice, int sizeInBytes, ResourceUsage usage)
         {
         }
@@ -143,6 +145,7 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public void SetData<T>(T[] data) where T : struct
         {
+            m_data = data;
         }
     }
 

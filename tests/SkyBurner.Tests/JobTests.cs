@@ -42,9 +42,11 @@ namespace SkyBurner.Tests
         [Fact]
         public void LevelChooserShowsThePlanetsAndSkipsMissingLevels()
         {
-            // Left on the first planet shows the last; Right there wraps to the first.
+            // Left on the first planet shows the last; Right there wraps to the first, also when
+            // ButtonA comes in the same frame.
             var play = new GamePlay(Keys.Hold("", 1).Concat(Keys.Tap("RightShift")).Concat(Keys.Tap("A")).Concat(Keys.Tap("D", 4))
-                                    .Concat(Keys.Tap("RightShift")).Concat(Keys.Tap("Back")));
+                                    .Concat(Keys.Tap("RightShift")).Concat(Keys.Tap("Back"))
+                                    .Concat(Keys.Tap("RightShift")).Concat(Keys.Tap("A")).Concat(Keys.Tap("D RightShift")).Concat(Keys.Hold("", 3)));
 
             Frame first = play.Frames.Single(f => f.Number == 3);
             Assert.Equal(new[] { "TERRA", "GREEN HILLS AND A CALM SKY" }, first.Texts);
@@ -54,7 +56,8 @@ namespace SkyBurner.Tests
             Assert.Equal(missing.Texts, play.Frames.Single(f => f.Number == 5).Texts);
             // ButtonA on a missing level stays in the chooser; Back returns to the main menu.
             Assert.True(play.Frames.Where(f => f.Number > 13 && f.Number < 17).All(f => f.Shows("NOX")));
-            Assert.True(play.Last.Draws(MainScreen));
+            Assert.True(play.Frames.Single(f => f.Number == 17).Draws(MainScreen));
+            Assert.True(play.Last.Shows("SCORE"));
         }
 
         [Fact]
@@ -160,11 +163,11 @@ namespace SkyBurner.Tests
         public void HiscoreEntryChoosesDeletesAndSavesTheName()
         {
             // Every entry at 0, so the 0 points of a level flown idle qualify.
+            Action<string> allZero = folder => File.WriteAllText(Path.Combine(folder, "Data/Config/Hiscores.xml"),
+                "<Hiscores>" + string.Concat(Enumerable.Repeat("<Entry><Score>0</Score><Name>old</Name></Entry>", 10)) + "</Hiscores>");
             var play = new GamePlay(Keys.ToLevel(1).Concat(Keys.Hold("", 1700)).Concat(Keys.Tap("RightShift"))
                                     .Concat(Keys.Tap("D", 2)).Concat(Keys.Tap("RightShift")).Concat(Keys.Tap("D")).Concat(Keys.Tap("End"))
-                                    .Concat(Keys.Tap("RightShift")).Concat(Keys.Tap("D")).Concat(Keys.Tap("RightShift", 3)),
-                                    folder => File.WriteAllText(Path.Combine(folder, "Data/Config/Hiscores.xml"),
-                                        "<Hiscores>" + string.Concat(Enumerable.Repeat("<Entry><Score>0</Score><Name>old</Name></Entry>", 10)) + "</Hiscores>"));
+                                    .Concat(Keys.Tap("RightShift")).Concat(Keys.Tap("D")).Concat(Keys.Tap("RightShift", 3)), allZero);
 
             Assert.True(play.FirstShowing("INSERT YOU NAME").Shows("A"));
             Assert.NotNull(play.FirstShowing("CB"));
@@ -173,6 +176,11 @@ namespace SkyBurner.Tests
             Assert.Equal(10, doc.DocumentElement.ChildNodes.Count);
             Assert.Equal("cba", doc.DocumentElement.ChildNodes[0].SelectSingleNode("Name").InnerText);
             Assert.True(play.Last.Shows("CBA"));
+
+            // Confirm (ButtonY) at once saves the one letter chosen, the others left blank.
+            var early = new GamePlay(Keys.ToLevel(1).Concat(Keys.Hold("", 1700)).Concat(Keys.Tap("RightShift")).Concat(Keys.Tap("Y")), allZero);
+            doc.Load(Path.Combine(early.Folder, "Data/Config/Hiscores.xml"));
+            Assert.Equal("a  ", doc.DocumentElement.ChildNodes[0].SelectSingleNode("Name").InnerText);
         }
 
         [Fact]

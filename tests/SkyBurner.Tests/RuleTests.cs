@@ -1,9 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Xml;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Graphics;
 using SkyBurner.AI;
 using Xunit;
 
@@ -39,6 +43,23 @@ namespace SkyBurner.Tests
         public static void Near(Vector3 pExpected, Vector3 pActual)
         {
             Assert.True(Vector3.Distance(pExpected, pActual) < 1e-4f, "expected " + pExpected + ", got " + pActual);
+        }
+
+        /// <summary>
+        /// Runs the action on a machine set to Italian: comma as decimal mark, dot between thousands.
+        /// </summary>
+        public static void InCommaCulture(Action pAction)
+        {
+            CultureInfo old = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("it-IT");
+            try
+            {
+                pAction();
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = old;
+            }
         }
     }
 
@@ -123,6 +144,16 @@ namespace SkyBurner.Tests
             Assert.Equal(new Vector4(1, 2, 3, 4), bag.GetValue<Vector4>("C", XMLPropertyBagValueType.vtVector4));
             Assert.Equal(new Vector2(), bag.GetValue<Vector2>("B", XMLPropertyBagValueType.vtVector2));
             Assert.Equal(Vector3.Zero, bag.GetValue<Vector3>("C", XMLPropertyBagValueType.vtVector3));
+        }
+
+        [Fact]
+        public void DotDecimalsReadTheSameUnderACommaCulture()
+        {
+            XMLPropertyBag bag = null;
+            RuleHelpers.InCommaCulture(() => bag = new XMLPropertyBag(RuleHelpers.Node("<R><Speed>0.05</Speed><Light>0.4 -1 0.5</Light></R>")));
+
+            Assert.Equal(0.05f, bag.GetValue<float>("Speed", XMLPropertyBagValueType.vtFloat));
+            Assert.Equal(new Vector3(0.4f, -1, 0.5f), bag.GetValue<Vector3>("Light", XMLPropertyBagValueType.vtVector3));
         }
 
         [Fact]
@@ -211,6 +242,36 @@ namespace SkyBurner.Tests
                 Assert.Contains("Invalid signature or version", e.Message);
             }
         }
+
+        [Fact]
+        public void AnUntexturedMaterialIsDrawnWithoutTheLastTexture()
+        {
+            SkyBurnerGame game = RuleHelpers.StartedGame();
+            var model = new MOODModel(game, "Data/Models/box.mood");
+            var effect = (BasicEffect)GamePlay.Field(model, "m_moodBasicEffect");
+
+            model.Materials[0].Texture = game.ContentManager.Load<Texture2D>("Data/Textures/terrain_detail");
+            model.Draw(RuleHelpers.At(1), new Camera(null));
+            Assert.True(effect.TextureEnabled);
+            model.Materials[0].Texture = null;
+            model.Draw(RuleHelpers.At(2), new Camera(null));
+            Assert.False(effect.TextureEnabled);
+        }
+    }
+
+    public class SoundManagerTests
+    {
+        [Fact]
+        public void StoppedMusicIsNotStartedAgainByUpdate()
+        {
+            SoundManager sound = RuleHelpers.StartedGame().SoundManager;
+
+            sound.StopBackgroundMusic();
+            sound.Update();
+
+            var music = (Cue)GamePlay.Field(sound, "m_cueBackgroundMusic");
+            Assert.False(music != null && music.IsPlaying);
+        }
     }
 
     public class UserInputStateTests
@@ -279,6 +340,23 @@ namespace SkyBurner.Tests
             Assert.True(emitter.Dead);
             Assert.Empty(particles);
             Assert.InRange((nFrame - nStopped) * 16, 1000, 1000 + 2 * 16);    // Life is 1000 ms
+
+            // With Loop set, an emitter goes on past MaxCount as its particles expire.
+            ((ParticleEmitterConfig)GamePlay.Field(emitter, "m_currConfig")).Loop = true;
+            ParticleEmitterBase looping = world.ParticleSystemManager.CreateEmitter("Explosion");
+            for (nFrame = 1; nFrame <= 100; nFrame++)
+                looping.Update(RuleHelpers.At(nFrame), camera);
+            Assert.True(looping.Active);
+            Assert.True((int)GamePlay.Field(looping, "m_nParticleSpawned") > 40);
+        }
+
+        [Fact]
+        public void AnEmitterIsMadeFromItsClassName()
+        {
+            var world = new SkyBurnerWorld(RuleHelpers.StartedGame());
+
+            world.ParticleSystemManager.CreateParticleEmitter("SkyBurner.ParticleEmitterExplosion", "Data/Textures/explosion", "PointSpriteShader",
+                                                              Vector3.Zero, 1000, 2, 5, 16, 40, 0);
         }
     }
 
@@ -315,6 +393,44 @@ namespace SkyBurner.Tests
                 Matrix world = terrain.Patches[x, 3].World;
                 Assert.Equal(new Vector3((x - 2) * 64, -2, 128), new Vector3(world.M41, world.M42, world.M43));
             }
+        }
+
+        [Fact]
+        public void HeightmapPatchesShareTheirEdgesAndTakeTheirNormalsFromTheSlope()
+        {
+            SkyBurnerGame game = RuleHelpers.StartedGame();
+            // A ramp along X, each cell 10 plus its X, on 64 x 64 cells: 4 x 4 patches of 16.
+            File.WriteAllBytes("ramp.raw", Enumerable.Range(0, 64 * 64).Select(i => (byte)(10 + i % 64)).ToArray());
+            var terrain = new HeightmapTerrain();
+            terrain.Initialize(game, 1, 1, 1, 64, 4, 0);
+            terrain.Load(RuleHelpers.Node("<Custom><Texture>t</Texture><TextureDetail>d</TextureDetail><Shader>s</Shader>" +
+                                          "<Heightmap>ramp.raw</Heightmap><TextureRepeat>1 1</TextureRepeat></Custom>"));
+            var patches = (TerrainPatchBase[,])GamePlay.Field(terrain, "m_terrainPatches");
+            Func<int, VertexPositionNormalTexture[]> vertices = x =>
+                (VertexPositionNormalTexture[])GamePlay.Field(GamePlay.Field(patches[x, 1], "m_patchVertexBuffer"), "m_data");
+
+            // Every vertex has the height of its own cell, so neighbours meet at their shared edge.
+            for (int x = 0; x < 3; x++)
+                Assert.All(vertices(x), v => Assert.Equal(10 + x * 16 + v.Position.X, v.Position.Y));
+            // Inside a patch the normal is the ramp's.
+            VertexPositionNormalTexture inner = vertices(1).First(v => v.Position.X == 5 && v.Position.Z == 5);
+            RuleHelpers.Near(Vector3.Normalize(new Vector3(-1, 1, 0)), inner.Normal);
+        }
+
+        [Fact]
+        public void ScaledMOODTerrainPatchesTileEdgeToEdge()
+        {
+            SkyBurnerGame game = RuleHelpers.StartedGame();
+            var terrain = new MOODTerrain();
+            terrain.Initialize(game, 2, 1, 2, 64, 2, 0);
+            terrain.Load(RuleHelpers.Node("<Custom><Model>Data/Models/box.mood</Model><Shader>s</Shader><Texture>t</Texture>" +
+                                          "<TextureDetail>d</TextureDetail></Custom>"));
+            var patches = (TerrainPatchBase[,])GamePlay.Field(terrain, "m_terrainPatches");
+            BoundingBoxEx box = new MOODModel(game, "Data/Models/box.mood").BoundingBox;
+
+            // A patch is drawn scaled, then moved by its World, so the next one must start one
+            // scaled patch width further on.
+            Assert.Equal((box.Max.X - box.Min.X) / 2 * 2, patches[1, 0].World.M41 - patches[0, 0].World.M41, 4);
         }
     }
 
@@ -355,6 +471,38 @@ namespace SkyBurner.Tests
 
             Assert.Equal(new[] { waves[0], waves[0], waves[0], null, waves[1], null, null }, active);
             Assert.Equal(new[] { false, false, false, false, false, false, true }, noMore);
+        }
+
+        [Fact]
+        public void ASeekerStepsByFrameTimeAndNeverEasesAwayFromThePlayer()
+        {
+            SkyBurnerGame game = RuleHelpers.StartedGame();
+            var world = new SkyBurnerWorld(game);
+            world.Load("Data\\Levels\\level1.xml");
+            var manager = new Manager(game, world) { Active = true };
+            // The player's place is taken once a second; the unit comes 0.5 units a ms to 40 ahead.
+            manager.AddEnemyAttackWave(game, "SkyBurner.AI.EnemyAIHandler_Generic", "SkyBurner.AI.EnemyUnit_Seeker", RuleHelpers.Node(
+                "<Wave><Model>Data/Models/box.mood</Model><UnitCount>1</UnitCount><UnitSpawnInterval>0</UnitSpawnInterval>" +
+                "<PlayerPositionCheckInterval>1000</PlayerPositionCheckInterval><MinDistanceFromPlayer>40</MinDistanceFromPlayer>" +
+                "<UnitSpeed>0.5</UnitSpeed><FireInterval>100000</FireInterval><FireRadius>0.4</FireRadius><FireDamage>3</FireDamage>" +
+                "<FireSpeed>0.05</FireSpeed><FireLifeTime>2000</FireLifeTime></Wave>"));
+
+            // Spawned 16 s into the game, 200 ahead, it comes 8 units in a 16 ms frame.
+            manager.Update(RuleHelpers.At(1000), world.Player, world);
+            manager.Update(RuleHelpers.At(1001), world.Player, world);
+            EnemyUnitBase unit = manager.ActiveEnemyAIHandler.GetEnemyUnitAt(0);
+            Assert.Equal(192, unit.Position.Z);
+
+            // The player moves aside; the next sample draws the unit toward it, never away.
+            world.Player.Position = new Vector3(10, 1.5f, 0);
+            var x = new List<float>();
+            for (int nFrame = 1002; nFrame < 1130; nFrame++)
+            {
+                manager.Update(RuleHelpers.At(nFrame), world.Player, world);
+                x.Add(unit.Position.X);
+            }
+            Assert.InRange(x.Min(), 0, 10);
+            Assert.InRange(x.Max(), 0.1f, 10);
         }
     }
 
@@ -422,6 +570,17 @@ namespace SkyBurner.Tests
 
             Assert.True(play.Last.Shows("EXCEPTION CAUGHT"));
             Assert.Null(play.FirstShowing("SCORE"));
+        }
+
+        [Fact]
+        public void ALevelReadsItsDecimalsTheSameUnderACommaCulture()
+        {
+            var world = new SkyBurnerWorld(RuleHelpers.StartedGame());
+            RuleHelpers.InCommaCulture(() => world.Load("Data\\Levels\\level1.xml"));
+
+            var terrain = (InfiniteTerrainBase)GamePlay.Field(world, "m_tcInfiniteTerrain");
+            Assert.Equal(0.05f, (float)GamePlay.Field(terrain, "m_fTerrainScaleY"));
+            Assert.Equal(new Vector3(0.4f, -1, 0.4f), terrain.LightDirection);
         }
 
         [Fact]
