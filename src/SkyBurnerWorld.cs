@@ -221,9 +221,9 @@ namespace SkyBurner
                 XmlNode nDynCode        = root.SelectSingleNode("DynamicCode");
                 if (nDynCode != null)
                 {
-                    // Each child names a public method on m_dynamicCodeManager; it is called with
-                    // this world and a property bag built from the child's elements.
-                    foreach (XmlNode ndyncode in nDynCode)
+                    // Each child element names a public method on m_dynamicCodeManager; it is
+                    // called with this world and a property bag built from the child's elements.
+                    foreach (XmlNode ndyncode in nDynCode.SelectNodes("*"))
                     {
                         String methodName = ndyncode.Attributes["InvokeMethod"].Value;
                         MethodInfo method = m_dynamicCodeManager.GetType().GetMethod(methodName);
