@@ -20,7 +20,7 @@ namespace SkyBurner.AI
         private float m_fFireSpeed;
         private float m_fFireLifeTime;
 
-        private float m_fLastFireSeconds;
+        private float m_fLastFireTick;
         private Vector3 m_vFirePositionOffset;
 
         public EnemyUnit_Bomber()
@@ -30,7 +30,7 @@ namespace SkyBurner.AI
         public override void Initialize(BaseGame pGame, EnemyAIHandlerBase pEnemyAIHandlerBase, int nUnitIndex, StarFighter pPlayerStarFighter, BoundingBoxEx pBoundingBoxEx, XMLPropertyBag pCfgPropertyBag)
         {
             base.Initialize(pGame, pEnemyAIHandlerBase, nUnitIndex, pPlayerStarFighter, pBoundingBoxEx, pCfgPropertyBag);
-            m_fLastFireSeconds = 0;
+            m_fLastFireTick = 0;
             m_fEnergy = 100;
 
             // LifeTime is counted in milliseconds, reduced by each frame's elapsed time.
@@ -82,14 +82,14 @@ namespace SkyBurner.AI
                 if (pPlayerStarFighter.Status == StarFighterStatus.Alive && fDistance > 200.0f)
                 {
                     TimeSpan currentTime;
-                    if (((currentTime = gameTime.TotalGameTime).TotalMilliseconds - m_fLastFireSeconds) > m_fFireInterval)
+                    if (((currentTime = gameTime.TotalGameTime).TotalMilliseconds - m_fLastFireTick) > m_fFireInterval)
                     {
                         var vLaserDirection = -Vector3.UnitZ;
                         var vBulletPosition = m_vPosition + m_vFirePositionOffset;
 
                         OnFireRocket(vBulletPosition);
 
-                        m_fLastFireSeconds = (float)gameTime.TotalGameTime.TotalMilliseconds;
+                        m_fLastFireTick = (float)gameTime.TotalGameTime.TotalMilliseconds;
                     }
                 }
             }

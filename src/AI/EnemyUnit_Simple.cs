@@ -24,10 +24,7 @@ namespace SkyBurner.AI
         float m_fFireDamage;
         float m_fFireSpeed;
         float m_fFireLifeTime;
-        /// <summary>
-        /// Despite the name, this holds total game time in milliseconds.
-        /// </summary>
-        float m_fLastFireSeconds;
+        float m_fLastFireTick;
         Vector3 m_vFirePositionOffset;
         Vector3 m_vLaserColor = new Vector3(1.0f, 1.0f, 0.0f);
         Texture2D m_bulletTexture;
@@ -43,7 +40,7 @@ namespace SkyBurner.AI
         {
             base.Initialize(pGame, pEnemyAIHandlerBase, nUnitIndex, pPlayerStarFighter, pBoundingBoxEx, pCfgPropertyBag);
 
-            m_fLastFireSeconds = 0;
+            m_fLastFireTick = 0;
             m_fEnergy = 100.0f;
             m_fLifeTime = pCfgPropertyBag.GetValue<float>("LifeTime", XMLPropertyBagValueType.vtFloat);
             m_fFireInterval = pCfgPropertyBag.GetValue<float>("FireInterval", XMLPropertyBagValueType.vtFloat);
@@ -95,8 +92,8 @@ namespace SkyBurner.AI
                     if (bIsPlayerInFireRange)
                     {
                         // The first shot can fire as soon as game time passes FireInterval,
-                        // because m_fLastFireSeconds starts at 0.
-                        if(gameTime.TotalGameTime.TotalMilliseconds - m_fLastFireSeconds > m_fFireInterval)
+                        // because m_fLastFireTick starts at 0.
+                        if(gameTime.TotalGameTime.TotalMilliseconds - m_fLastFireTick > m_fFireInterval)
                         {
                             Vector3 vFireDirection = -Vector3.UnitZ;
                             Vector3 vPos = m_vPosition + m_vFirePositionOffset;
@@ -106,7 +103,7 @@ namespace SkyBurner.AI
                             pWorld.AddBullet(new SkyBurnerBulletSprite(m_Game, m_enemyAIHandlerBase.SkyBurnerWorld, m_bulletTexture, new Vector3(vPos.X - 1, vPos.Y, vPos.Z), vFireDirection, m_fFireSpeed, m_fFireLifeTime, m_fFireDamage, m_fFireRadius, m_vLaserColor), SkyBurnerWorld.BulletFrom.Enemy);
                             pWorld.AddBullet(new SkyBurnerBulletSprite(m_Game, m_enemyAIHandlerBase.SkyBurnerWorld, m_bulletTexture, new Vector3(vPos.X + 1, vPos.Y, vPos.Z), vFireDirection, m_fFireSpeed, m_fFireLifeTime, m_fFireDamage, m_fFireRadius, m_vLaserColor), SkyBurnerWorld.BulletFrom.Enemy);
 
-                            m_fLastFireSeconds = (float)gameTime.TotalGameTime.TotalMilliseconds;
+                            m_fLastFireTick = (float)gameTime.TotalGameTime.TotalMilliseconds;
                         }
                     }
                 }
