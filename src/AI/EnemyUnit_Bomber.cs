@@ -41,7 +41,7 @@ namespace SkyBurner.AI
             m_fFireSpeed = pCfgPropertyBag.GetValue<Single>("FireSpeed", XMLPropertyBagValueType.vtFloat);
             m_fFireLifeTime = pCfgPropertyBag.GetValue<Single>("FireLifeTime", XMLPropertyBagValueType.vtFloat);
 
-            m_vFirePositionOffset = new Vector3(0, 0 - 0.25f, -m_fFireRadius - 13.0f);
+            m_vFirePositionOffset = new Vector3(0, -0.25f, -m_fFireRadius - 13.0f);
 
             // Unseeded, so spawn offsets differ on each run, unlike the index-seeded units.
             var rnd = new Random();
@@ -81,10 +81,8 @@ namespace SkyBurner.AI
                 // Firing stops once the bomber comes within 200 of the player.
                 if (pPlayerStarFighter.Status == StarFighterStatus.Alive && fDistance > 200.0f)
                 {
-                    TimeSpan currentTime;
-                    if (((currentTime = gameTime.TotalGameTime).TotalMilliseconds - m_fLastFireTick) > m_fFireInterval)
+                    if ((gameTime.TotalGameTime.TotalMilliseconds - m_fLastFireTick) > m_fFireInterval)
                     {
-                        var vLaserDirection = -Vector3.UnitZ;
                         var vBulletPosition = m_vPosition + m_vFirePositionOffset;
 
                         OnFireRocket(vBulletPosition);

@@ -75,17 +75,16 @@ namespace SkyBurner.AI
             m_bulletTexture = m_Game.ContentManager.Load<Texture2D>(@"Data\Textures\bullet_sprite_01");
 
             m_vPosition = new Vector3(pPlayerStarFighter.Position.X, pPlayerStarFighter.Position.Y, pPlayerStarFighter.Position.Z + 200);
-            m_vDirection = -Microsoft.Xna.Framework.Vector3.UnitZ;
+            m_vDirection = -Vector3.UnitZ;
         }
 
         public override void Update(GameTime gameTime, StarFighter pPlayerStarFighter, SkyBurnerWorld pWorld)
         {
             base.Update(gameTime, pPlayerStarFighter, pWorld);
 
-            TimeSpan currentTime;
             // Samples the player position at most once per PlayerPositionCheckInterval ms, so the
             // unit chases where the player was, not where the player is.
-            if ((currentTime = gameTime.TotalGameTime).TotalMilliseconds - m_fLastTickMove > m_fPlayerPositionCheckInterval)
+            if (gameTime.TotalGameTime.TotalMilliseconds - m_fLastTickMove > m_fPlayerPositionCheckInterval)
             {
                 m_vLastPlayerPosition = pPlayerStarFighter.Position;
                 m_fLastTickMove = (float)gameTime.TotalGameTime.TotalMilliseconds;
@@ -131,7 +130,7 @@ namespace SkyBurner.AI
 
                         if (pPlayerStarFighter.Status == StarFighterStatus.Alive)
                         {
-                            if ((currentTime = gameTime.TotalGameTime).TotalMilliseconds - m_fLastTickFire > m_fFireInterval)
+                            if (gameTime.TotalGameTime.TotalMilliseconds - m_fLastTickFire > m_fFireInterval)
                             {
                                 var vLaserDirection = -Vector3.UnitZ;
                                 var vBulletPosition = m_vPosition + m_vFirePositionOffset;

@@ -97,7 +97,7 @@ namespace SkyBurner.AI
 
             // Spawns 200 units ahead of the player on the player's height, centred on X = 0.
             m_vPosition = new Vector3(0, pPlayerStarFighter.Position.Y, pPlayerStarFighter.Position.Z + 200);
-            m_vDirection = -Microsoft.Xna.Framework.Vector3.UnitZ;
+            m_vDirection = -Vector3.UnitZ;
         }
 
         public override void Update(GameTime gameTime, StarFighter pPlayerStarFighter, SkyBurnerWorld pWorld)
@@ -113,8 +113,8 @@ namespace SkyBurner.AI
                         var fDistancePlayer = Vector3.Distance(pPlayerStarFighter.Position, m_vPosition);
                         // X and Y are overwritten rather than added to, giving a wobble of ±4 in X
                         // and ±1.5 in Y around the origin.
-                        m_vPosition.X = 4f * (float)Math.Sin((double)m_fStandMoveStep);
-                        m_vPosition.Y = 1.5f * (float)Math.Cos((double)m_fStandMoveStep);
+                        m_vPosition.X = 4f * (float)Math.Sin(m_fStandMoveStep);
+                        m_vPosition.Y = 1.5f * (float)Math.Cos(m_fStandMoveStep);
                         // Speed is per millisecond; the step is scaled by frame time, but the
                         // wobble phase below grows per frame.
                         m_vPosition.Z -= m_fUnitSpeed * gameTime.ElapsedGameTime.Milliseconds;
@@ -160,12 +160,10 @@ namespace SkyBurner.AI
 
                         if (pPlayerStarFighter.Status == StarFighterStatus.Alive)
                         {
-                            TimeSpan currentTime;
-
                             // Fires only after FireInterval milliseconds of total game time since
                             // the last volley; the first volley comes as soon as more than
                             // FireInterval has passed since time 0.
-                            if (((currentTime = gameTime.TotalGameTime).TotalMilliseconds - m_fLastTickFire) > m_fFireInterval)
+                            if ((gameTime.TotalGameTime.TotalMilliseconds - m_fLastTickFire) > m_fFireInterval)
                             {
                                 var vLaserDirection = -Vector3.UnitZ;
                                 var vBulletPosition = m_vPosition + m_vFirePositionOffset;
