@@ -52,8 +52,8 @@ namespace SkyBurner
 
             // Texture coordinates run from 0 to 1 across the whole grid, whatever nPatchSize and
             // fScale are.
-            float TWidth = 1.0f / (float)nPatchSize;
-            float THeight = 1.0f / (float)nPatchSize;
+            float TWidth = 1.0f / nPatchSize;
+            float THeight = 1.0f / nPatchSize;
 
             // Two triangles per cell with no shared vertices: nPatchSize 64 gives 8192 triangles
             // and 24576 vertices. The vertex count grows with the square of nPatchSize.
@@ -61,7 +61,7 @@ namespace SkyBurner
 
             // Side length in world units, for example 64 cells at scale 10 gives 640. Draw uses it
             // to center the grid.
-            m_fWaterMeshSize = (float)nPatchSize * fScale;
+            m_fWaterMeshSize = nPatchSize * fScale;
 
             m_fLevel = fLevel;
 
@@ -74,25 +74,25 @@ namespace SkyBurner
                 for (int j = 0; j < nPatchSize; j++)
                 {
                     // tri 1
-                    vertexData[0].Position.X = (float)j * fScale;
+                    vertexData[0].Position.X = j * fScale;
                     vertexData[0].Position.Y = 0;
-                    vertexData[0].Position.Z = (float)i * fScale;
+                    vertexData[0].Position.Z = i * fScale;
 
-                    vertexData[0].TextureCoordinate.X = (float)j * TWidth;
-                    vertexData[0].TextureCoordinate.Y = (float)i * THeight;
+                    vertexData[0].TextureCoordinate.X = j * TWidth;
+                    vertexData[0].TextureCoordinate.Y = i * THeight;
 
 
-                    vertexData[1].Position.X = (float)j * fScale;
+                    vertexData[1].Position.X = j * fScale;
                     vertexData[1].Position.Y = 0;
-                    vertexData[1].Position.Z = (float)(i + 1) * fScale;
-                    vertexData[1].TextureCoordinate.X = (float)j * TWidth;
-                    vertexData[1].TextureCoordinate.Y = (float)(i + 1) * THeight;
+                    vertexData[1].Position.Z = (i + 1) * fScale;
+                    vertexData[1].TextureCoordinate.X = j * TWidth;
+                    vertexData[1].TextureCoordinate.Y = (i + 1) * THeight;
 
-                    vertexData[2].Position.X = (float)(j + 1) * fScale;
+                    vertexData[2].Position.X = (j + 1) * fScale;
                     vertexData[2].Position.Y = 0;
-                    vertexData[2].Position.Z = (float)(i + 1) * fScale;
-                    vertexData[2].TextureCoordinate.X = (float)(j + 1) * TWidth;
-                    vertexData[2].TextureCoordinate.Y = (float)(i + 1) * THeight;
+                    vertexData[2].Position.Z = (i + 1) * fScale;
+                    vertexData[2].TextureCoordinate.X = (j + 1) * TWidth;
+                    vertexData[2].TextureCoordinate.Y = (i + 1) * THeight;
 
                     vertexData[0].Normal = new Vector3(0.0f, 1.0f, 0.0f);
                     vertexData[1].Normal = new Vector3(0.0f, 1.0f, 0.0f);
@@ -104,24 +104,24 @@ namespace SkyBurner
                     pVertexArray[nIndex++] = vertexData[2];
 
                     // tri 2
-                    vertexData[0].Position.X = (float)j * fScale;
+                    vertexData[0].Position.X = j * fScale;
                     vertexData[0].Position.Y = 0;
-                    vertexData[0].Position.Z = (float)i * fScale;
+                    vertexData[0].Position.Z = i * fScale;
 
-                    vertexData[0].TextureCoordinate.X = (float)j * TWidth;
-                    vertexData[0].TextureCoordinate.Y = (float)i * THeight;
+                    vertexData[0].TextureCoordinate.X = j * TWidth;
+                    vertexData[0].TextureCoordinate.Y = i * THeight;
 
-                    vertexData[1].Position.X = (float)(j + 1) * fScale;
+                    vertexData[1].Position.X = (j + 1) * fScale;
                     vertexData[1].Position.Y = 0;
-                    vertexData[1].Position.Z = (float)(i + 1) * fScale;
-                    vertexData[1].TextureCoordinate.X = (float)(j + 1) * TWidth;
-                    vertexData[1].TextureCoordinate.Y = (float)(i + 1) * THeight;
+                    vertexData[1].Position.Z = (i + 1) * fScale;
+                    vertexData[1].TextureCoordinate.X = (j + 1) * TWidth;
+                    vertexData[1].TextureCoordinate.Y = (i + 1) * THeight;
 
-                    vertexData[2].Position.X = (float)(j + 1) * fScale;
+                    vertexData[2].Position.X = (j + 1) * fScale;
                     vertexData[2].Position.Y = 0;
-                    vertexData[2].Position.Z = (float)i * fScale;
-                    vertexData[2].TextureCoordinate.X = (float)(j + 1) * TWidth;
-                    vertexData[2].TextureCoordinate.Y = (float)i * THeight;
+                    vertexData[2].Position.Z = i * fScale;
+                    vertexData[2].TextureCoordinate.X = (j + 1) * TWidth;
+                    vertexData[2].TextureCoordinate.Y = i * THeight;
 
                     vertexData[0].Normal = new Vector3(0.0f, 1.0f, 0.0f);
                     vertexData[1].Normal = new Vector3(0.0f, 1.0f, 0.0f);
@@ -139,7 +139,7 @@ namespace SkyBurner
             // Sized for exactly m_nTriangleCount * 3 vertices, which matches the vertex count
             // nIndex reaches in the loop.
             m_waterVertexBuffer = new VertexBuffer(pGraphicsDevice, VertexPositionNormalTexture.SizeInBytes * m_nTriangleCount * 3, ResourceUsage.None, ResourceManagementMode.Automatic);
-            m_waterVertexBuffer.SetData<VertexPositionNormalTexture>(pVertexArray);
+            m_waterVertexBuffer.SetData(pVertexArray);
         }
 
 
