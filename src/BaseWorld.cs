@@ -79,10 +79,10 @@ namespace SkyBurner
             m_Camera.View = new Vector3(0, 0, 1);
             m_Camera.NearPlane = 0.1f;
             m_Camera.FarPlane = 2000.0f;
-            m_Camera.FOV = (float)(Math.PI / 2);
+            m_Camera.FOV = MathHelper.PiOver2;
             // The aspect ratio is taken from the viewport when the world is constructed and is not
             // updated afterwards; for example, 800x600 gives 1.333.
-            m_Camera.AspectRatio = (float)m_Game.GraphicsDevice.Viewport.Width / (float)m_Game.GraphicsDevice.Viewport.Height;
+            m_Camera.AspectRatio = (float)m_Game.GraphicsDevice.Viewport.Width / m_Game.GraphicsDevice.Viewport.Height;
 
             m_dynamicCodeManager = new DynamicCodeManager(m_Game);
             m_particleSystemManager = new ParticleSystemManager(m_Game);

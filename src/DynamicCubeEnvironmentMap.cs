@@ -43,7 +43,7 @@ namespace SkyBurner
             // A 90-degree field of view with a square aspect ratio makes each face cover exactly
             // one sixth of the surrounding sphere, so neighbouring faces meet without gaps or
             // overlap.
-            m_cubeMapCamera.FOV = (float)Math.PI / 2;
+            m_cubeMapCamera.FOV = MathHelper.PiOver2;
             m_cubeMapCamera.AspectRatio = 1.0f;
 
             // 512 pixels per face edge with a single mip level.
@@ -56,7 +56,7 @@ namespace SkyBurner
         {
             // Only the position changes per call; the projection set in the constructor is shared
             // by all six faces.
-            m_cubeMapCamera.Position = new Vector3(pPosition.X, pPosition.Y, pPosition.Z);
+            m_cubeMapCamera.Position = pPosition;
 
             switch (pFace)
             {

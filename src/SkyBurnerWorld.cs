@@ -241,14 +241,14 @@ namespace SkyBurner
                 }
 
                 // ********** we add the object to draw when the maps are fully created
-                m_drawableObjects.Add((BaseDrawableObject)m_tcSkyCube);
+                m_drawableObjects.Add(m_tcSkyCube);
                 // Objects are added only after everything is built, so a failed load leaves
                 // nothing half made in the draw list. The add order is also the update and draw
                 // order: sky first, player last.
-                m_drawableObjects.Add((BaseDrawableObject)m_tcInfiniteTerrain);
-                m_drawableObjects.Add((BaseDrawableObject)m_bounusManager);
-                m_drawableObjects.Add((BaseDrawableObject)m_enemyAIManager);
-                m_drawableObjects.Add((BaseDrawableObject)m_tcStarFighter);
+                m_drawableObjects.Add(m_tcInfiniteTerrain);
+                m_drawableObjects.Add(m_bounusManager);
+                m_drawableObjects.Add(m_enemyAIManager);
+                m_drawableObjects.Add(m_tcStarFighter);
             }
             catch (Exception e)
             {

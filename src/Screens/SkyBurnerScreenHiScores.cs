@@ -46,9 +46,9 @@ namespace SkyBurner.Screens
 
             m_screenTexture = m_Game.ContentManager.Load<Texture2D>(@"Data\Screens\SkyBurnerMainScreen2");
 
-            m_buttonsTexture[0] = m_Game.ContentManager.Load<Texture2D>(@"Data\Textures\GUI\Pad_Button_A");
-            m_buttonsTexture[1] = m_Game.ContentManager.Load<Texture2D>(@"Data\Textures\GUI\Pad_Button_B");
-            m_buttonsTexture[2] = m_Game.ContentManager.Load<Texture2D>(@"Data\Textures\GUI\Pad_Button_Y");
+            m_buttonsTexture[(int)Buttons.PadButtonA] = m_Game.ContentManager.Load<Texture2D>(@"Data\Textures\GUI\Pad_Button_A");
+            m_buttonsTexture[(int)Buttons.PadButtonB] = m_Game.ContentManager.Load<Texture2D>(@"Data\Textures\GUI\Pad_Button_B");
+            m_buttonsTexture[(int)Buttons.PadButtonY] = m_Game.ContentManager.Load<Texture2D>(@"Data\Textures\GUI\Pad_Button_Y");
 
         }
         public override void Activate()

@@ -127,12 +127,12 @@ namespace SkyBurner.Screens
             m_cameraMenu.View = new Vector3(0, 0, 1);
             m_cameraMenu.NearPlane = 0.1f;
             m_cameraMenu.FarPlane = 1500.0f;
-            m_cameraMenu.FOV = MathHelper.PiOver2 - 0.0f;
+            m_cameraMenu.FOV = MathHelper.PiOver2;
 
             // The aspect ratio is taken once here, so a later viewport resize is not reflected in
             // the menu.
             m_cameraMenu.AspectRatio = (float)m_Game.GraphicsDevice.Viewport.Width /
-                                         (float)m_Game.GraphicsDevice.Viewport.Height;
+                                         m_Game.GraphicsDevice.Viewport.Height;
 
             XmlDocument doc = new XmlDocument();
             XmlNode docnode;
